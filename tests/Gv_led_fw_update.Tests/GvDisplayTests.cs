@@ -11,6 +11,9 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
+// The tests share the program's log and the stand-in's i2c.log, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Gv_led_fw_update.Tests
 {
     public class GvDisplayTests
