@@ -14,6 +14,8 @@ namespace Gv_led_fw_update.Tests
     public class SqliteUtilTests
     {
         #region Helper
+        private static readonly string _sLogPath = AppDomain.CurrentDomain.BaseDirectory + "Gv_led_fw_update.log";
+
         /// <summary>
         /// A new base name (without ".db") in the temp folder
         /// </summary>
@@ -27,13 +29,13 @@ namespace Gv_led_fw_update.Tests
         /// </summary>
         internal static string LogSince(long nStart)
         {
-            string sText = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "Gv_led_fw_update.log");
+            string sText = File.ReadAllText(_sLogPath);
             return sText.Substring((int)nStart);
         }
 
         internal static long LogLength()
         {
-            var fileInfo = new FileInfo(AppDomain.CurrentDomain.BaseDirectory + "Gv_led_fw_update.log");
+            var fileInfo = new FileInfo(_sLogPath);
             return fileInfo.Exists ? fileInfo.Length : 0;
         }
         #endregion
