@@ -159,14 +159,15 @@ namespace Gv_led_fw_update
                     }
 
                     // ReadInfo returns the info column of the last row in the config table, or an
-                    // empty string when the table has no rows; the connection is closed straight
-                    // away because nothing else is read from it.
+                    // empty string when the table has no rows, which is taken as an object without
+                    // Info; the connection is closed straight away because nothing else is read
+                    // from it.
                     string sText = SqliteUtil.ReadInfo(dbConnection, "config", "info");
                     SqliteUtil.CloseDatabase(dbConnection);
 
-                    var jObjU = JObject.Parse(sText);
+                    var jObjU = sText == "" ? new JObject() : JObject.Parse(sText);
 
-                    if (jObjU.Property("Info") == null || jObjU.Property("Info").ToString() == "")
+                    if (jObjU.Property("Info") == null || jObjU.Property("Info").Value.ToString() == "")
                     {
                         Common.LogUtil.Error("Gv_led_fw_update.MainWindow", "Flashing JObject.Parse fail");
                         Dispatcher.Invoke(() =>
@@ -177,7 +178,7 @@ namespace Gv_led_fw_update
                         if (_IsSilentInstall) Environment.Exit(0);
                         return;
                     }
-                    else
+                    else try
                     {
                         // Info is parsed a second time, so its value may be either a nested object
                         // or a string that holds JSON; in both cases ToString yields text that
@@ -185,7 +186,8 @@ namespace Gv_led_fw_update
                         var jInfo = JObject.Parse(jObjU["Info"].ToString());
 
                         // Every key read here must exist, and the numeric ones must be plain
-                        // decimal text for long.Parse and int.Parse.
+                        // decimal text for long.Parse and int.Parse; otherwise the catch below
+                        // shows the failure.
                         string sCfgFWVersion = jInfo["FW_Ver"].ToString();
                         string sCfgFWFile = jInfo["FW_File"].ToString();
                         string sNeedReStart = jInfo["NeedReStart"].ToString();
@@ -205,6 +207,12 @@ namespace Gv_led_fw_update
                         if (!GvDisplayApi.Free())
                         {
                             Common.LogUtil.Error("MainWindow", "GvDisplayApi Free fail");
+                            Dispatcher.Invoke(() =>
+                            {
+                                tb_Content.Text = "Flash fail, gpu driver init fail !";
+                                btn_Close.Visibility = Visibility.Visible;
+                            });
+                            if (_IsSilentInstall) Environment.Exit(0);
                             return;
                         }
 
@@ -291,7 +299,17 @@ namespace Gv_led_fw_update
                             btn_Close.Visibility = Visibility.Visible;
                         });
                     }
-                    // Reached after the success message; in silent mode the process ends here.
+                    catch (Exception e)
+                    {
+                        Common.LogUtil.Error("Gv_led_fw_update.MainWindow", "Flashing fail:" + e.Message);
+                        Dispatcher.Invoke(() =>
+                        {
+                            tb_Content.Text = "Flash fail, exception occurred!";
+                            btn_Close.Visibility = Visibility.Visible;
+                        });
+                    }
+                    // Reached after the success message or the catch above; in silent mode the
+                    // process ends here.
                     if (_IsSilentInstall) Environment.Exit(0);
 
                 }).Start();
@@ -534,7 +552,7 @@ namespace Gv_led_fw_update
                     {
                         continue;
                     }
-                    var fileStream = resource.Stream;
+                    using (var fileStream = resource.Stream)
                     using (var newFile = File.Create(AppDomain.CurrentDomain.BaseDirectory + resources[i]))
                     {
                         fileStream.CopyTo(newFile);

@@ -1,10 +1,11 @@
 /*
  * Stand-in for the card's display library GvDisplayA.dll, which is a device library and cannot be
  * had here. It exports the five cdecl calls that Invoke/GvDisplayDll.cs and Invoke/I2CDll.cs
- * declare, with the structs laid out as GVDISP_VGA_INFO and GVDISP_I2C_REGADDR. It reports one
- * card (index 0) whose SSID is the Model_SSID of src/resource/config.db, appends every I2C write
- * to i2c.log in the current folder as one line of hex, and answers the chipset query with
- * chipset 2. Any other card index fails. Built by the test project as GvDisplayA.dll.so.
+ * declare, with the structs laid out as GVDISP_VGA_INFO and GVDISP_I2C_REGADDR. It reports two
+ * cards; card 0's SSID is the Model_SSID of src/resource/config.db. Only card 0 answers on I2C:
+ * it appends every write to i2c.log in the current folder as one line of hex, and answers the
+ * chipset query with chipset 2. Any other card index fails. Built by the test project as
+ * GvDisplayA.dll.so.
  */
 #include <stdio.h>
 #include <string.h>
@@ -58,7 +59,7 @@ unsigned int GvFreeDispLib(void)
 unsigned int GvGetVgaInfo(GVDISP_VGA_INFO *pInfo)
 {
     memset(pInfo, 0, sizeof(*pInfo));
-    pInfo->nNumCards = 1;
+    pInfo->nNumCards = 2;
     pInfo->nCardTypes[0] = 2;
     pInfo->nMemorySizes[0] = 8192;
     pInfo->wVIDs[0] = 0x1234;
@@ -70,6 +71,13 @@ unsigned int GvGetVgaInfo(GVDISP_VGA_INFO *pInfo)
     strcpy(pInfo->szDrvDates, "12-18-2026");
     strcpy(pInfo->szDrvVersions, "1.0.0.0");
     pInfo->stLocs[0].acBus = 1;
+    /* Card 1 fills the second slot of each text buffer: 100, 64, 32 and 32 chars wide. */
+    pInfo->wSSIDs[1] = 0x0B11;
+    strcpy(pInfo->szDevInsPath + 100, "PCI\\VEN_1234&DEV_5679&SUBSYS_0B119ABC\\0");
+    strcpy(pInfo->szDevDescs + 64, "Second stand-in adapter");
+    strcpy(pInfo->szDrvDates + 32, "12-17-2026");
+    strcpy(pInfo->szDrvVersions + 32, "1.0.0.1");
+    pInfo->stLocs[1].acBus = 2;
     return 0;
 }
 

@@ -133,12 +133,14 @@ namespace Gv_led_fw_update.CommonUtil
             // and an empty table returns an empty string. A column name that is not in the table
             // makes the reader throw, and that exception reaches the caller.
             string sql = "select * from " + sTableName;
-            SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
-            SQLiteDataReader reader = command.ExecuteReader();
             string sInfo = "";
-            while (reader.Read())
+            using (SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection))
+            using (SQLiteDataReader reader = command.ExecuteReader())
             {
-                sInfo = reader[sColumnName].ToString();
+                while (reader.Read())
+                {
+                    sInfo = reader[sColumnName].ToString();
+                }
             }
 
             return sInfo;

@@ -35,7 +35,7 @@ namespace Gv_led_fw_update.Tests
             Assert.True(GvDisplayApi.Init());
             GVDISP_VGA_INFO vgaInfo = GetVgaInfo();
 
-            Assert.Equal(1, vgaInfo.nNumCards);
+            Assert.Equal(2, vgaInfo.nNumCards);
             var sSSID = vgaInfo.wSSIDs[0].ToString("x").PadLeft(4, '0').ToUpper();
             Assert.Equal(SqliteUtilTests.ShippedInfo()["Model_SSID"].ToString().ToUpper(), sSSID);
         }
@@ -45,10 +45,10 @@ namespace Gv_led_fw_update.Tests
         {
             GVDISP_VGA_INFO vgaInfo = GetVgaInfo();
 
-            Assert.Equal(new[] { "PCI\\VEN_1234&DEV_5678&SUBSYS_0A2C9ABC\\0" }, vgaInfo.sDevInsPath);
-            Assert.Equal(new[] { "Stand-in display adapter" }, vgaInfo.sDevDescs);
-            Assert.Equal(new[] { "12-18-2026" }, vgaInfo.sDrvDates);
-            Assert.Equal(new[] { "1.0.0.0" }, vgaInfo.sDrvVersions);
+            Assert.Equal(new[] { "PCI\\VEN_1234&DEV_5678&SUBSYS_0A2C9ABC\\0", "PCI\\VEN_1234&DEV_5679&SUBSYS_0B119ABC\\0" }, vgaInfo.sDevInsPath);
+            Assert.Equal(new[] { "Stand-in display adapter", "Second stand-in adapter" }, vgaInfo.sDevDescs);
+            Assert.Equal(new[] { "12-18-2026", "12-17-2026" }, vgaInfo.sDrvDates);
+            Assert.Equal(new[] { "1.0.0.0", "1.0.0.1" }, vgaInfo.sDrvVersions);
             Assert.Equal(0x1234, vgaInfo.wVIDs[0]);
             Assert.Equal(0x9ABC, vgaInfo.wSVIDs[0]);
         }
@@ -90,8 +90,8 @@ namespace Gv_led_fw_update.Tests
             long nStart = SqliteUtilTests.LogLength();
             byte[] szRecv = new byte[4];
 
-            Assert.False(I2CApi.SendData(1, new byte[64], 64));
-            Assert.False(I2CApi.ReadData(1, new byte[64], 64, szRecv, szRecv.Length));
+            Assert.False(I2CApi.SendData(2, new byte[64], 64));
+            Assert.False(I2CApi.ReadData(2, new byte[64], 64, szRecv, szRecv.Length));
             string sLog = SqliteUtilTests.LogSince(nStart);
             Assert.Contains("[I2CApi] SendData GvWriteI2C fail", sLog);
             Assert.Contains("[I2CApi] ReadData GvReadI2C fail", sLog);

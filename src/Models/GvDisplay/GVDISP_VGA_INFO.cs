@@ -126,13 +126,14 @@ namespace Gv_led_fw_update.Models.GvDisplay
         }
 
         /// <summary>
-        /// Uses 64-char slots in a 320-char buffer, read the same way as the other text properties.
+        /// Uses 32-char slots, so the 320-char buffer holds ten dates, read the same way as the other
+        /// text properties.
         /// </summary>
         public string[] sDrvDates
         {
             get
             {
-                return Gv_led_fw_update.CommonUtil.StringUtil.GetStringArray(szDrvDates, 64, nNumCards);
+                return Gv_led_fw_update.CommonUtil.StringUtil.GetStringArray(szDrvDates, 32, nNumCards);
             }
         }
 
@@ -140,7 +141,7 @@ namespace Gv_led_fw_update.Models.GvDisplay
         {
             get
             {
-                return Gv_led_fw_update.CommonUtil.StringUtil.GetStringArray(szDrvVersions, 64, nNumCards);
+                return Gv_led_fw_update.CommonUtil.StringUtil.GetStringArray(szDrvVersions, 32, nNumCards);
             }
         }
     }
