@@ -23,37 +23,37 @@ namespace Gv_led_fw_update.Models.GvDisplay
         /// <summary>
         /// Video card type array
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Default.GVDISP_CARD_MAXNUM)]
         public VGA_TYPE[] nCardTypes;
 
         /// <summary>
         /// Video card memory array
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Default.GVDISP_CARD_MAXNUM)]
         public int[] nMemorySizes;
 
         /// <summary>
         /// Video card VID array
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Default.GVDISP_CARD_MAXNUM)]
         public ushort[] wVIDs;
 
         /// <summary>
         /// Video card DID array
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Default.GVDISP_CARD_MAXNUM)]
         public ushort[] wDIDs;
 
         /// <summary>
         /// Video card SSID array
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Default.GVDISP_CARD_MAXNUM)]
         public ushort[] wSSIDs;
 
         /// <summary>
         /// Video card SVID array
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Default.GVDISP_CARD_MAXNUM)]
         public ushort[] wSVIDs;
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Gv_led_fw_update.Models.GvDisplay
         /// <summary>
         /// Video card PCI location
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Default.GVDISP_CARD_MAXNUM)]
         public GVDISP_VGA_LOC[] stLocs;
 
         /// <summary>
@@ -94,17 +94,17 @@ namespace Gv_led_fw_update.Models.GvDisplay
         public void Alloc()
         {
             nNumCards = 0;
-            nCardTypes = new VGA_TYPE[10];
-            nMemorySizes = new int[10];
-            wVIDs = new ushort[10];
-            wDIDs = new ushort[10];
-            wSSIDs = new ushort[10];
-            wSVIDs = new ushort[10];
+            nCardTypes = new VGA_TYPE[Default.GVDISP_CARD_MAXNUM];
+            nMemorySizes = new int[Default.GVDISP_CARD_MAXNUM];
+            wVIDs = new ushort[Default.GVDISP_CARD_MAXNUM];
+            wDIDs = new ushort[Default.GVDISP_CARD_MAXNUM];
+            wSSIDs = new ushort[Default.GVDISP_CARD_MAXNUM];
+            wSVIDs = new ushort[Default.GVDISP_CARD_MAXNUM];
             szDevInsPath = new char[1000];
             szDevDescs = new char[640];
             szDrvDates = new char[320];
             szDrvVersions = new char[320];
-            stLocs = new GVDISP_VGA_LOC[10];
+            stLocs = new GVDISP_VGA_LOC[Default.GVDISP_CARD_MAXNUM];
         }
 
         /// <summary>
