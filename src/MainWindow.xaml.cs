@@ -561,7 +561,7 @@ namespace Gv_led_fw_update
             }
             catch (Exception e)
             {
-                Common.LogUtil.Error("Gv_lcd_fw_update.MainWindow", "DisposeResource fail:" + e.Message);
+                Common.LogUtil.Error("Gv_led_fw_update.MainWindow", "DisposeResource fail:" + e.Message);
             }
         }
         #endregion
