@@ -60,24 +60,19 @@ unsigned int GvGetVgaInfo(GVDISP_VGA_INFO *pInfo)
 {
     memset(pInfo, 0, sizeof(*pInfo));
     pInfo->nNumCards = 2;
-    pInfo->nCardTypes[0] = 2;
-    pInfo->nMemorySizes[0] = 8192;
     pInfo->wVIDs[0] = 0x1234;
-    pInfo->wDIDs[0] = 0x5678;
     pInfo->wSSIDs[0] = CARD_SSID;
     pInfo->wSVIDs[0] = 0x9ABC;
     strcpy(pInfo->szDevInsPath, "PCI\\VEN_1234&DEV_5678&SUBSYS_0A2C9ABC\\0");
     strcpy(pInfo->szDevDescs, "Stand-in display adapter");
     strcpy(pInfo->szDrvDates, "12-18-2026");
     strcpy(pInfo->szDrvVersions, "1.0.0.0");
-    pInfo->stLocs[0].acBus = 1;
     /* Card 1 fills the second slot of each text buffer: 100, 64, 32 and 32 chars wide. */
     pInfo->wSSIDs[1] = 0x0B11;
     strcpy(pInfo->szDevInsPath + 100, "PCI\\VEN_1234&DEV_5679&SUBSYS_0B119ABC\\0");
     strcpy(pInfo->szDevDescs + 64, "Second stand-in adapter");
     strcpy(pInfo->szDrvDates + 32, "12-17-2026");
     strcpy(pInfo->szDrvVersions + 32, "1.0.0.1");
-    pInfo->stLocs[1].acBus = 2;
     return 0;
 }
 
